@@ -1,0 +1,17 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class SceneToLose : MonoBehaviour
+{
+    public string sceneName = "Lose";
+    /// <summary>
+    /// Needs a trigger collider here. Any collider tagged Player loads sceneName.
+    /// </summary>
+    private void OnTriggerEnter2D(Collider2D other)
+    {
+        if (other.CompareTag("Player"))
+        {
+            SceneManager.LoadScene(sceneName);
+        }
+    }
+}
