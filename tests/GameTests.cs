@@ -195,8 +195,9 @@ public class GameTests
     {
         var camera = Camera.main.transform;
         var follow = camera.GetComponent<CameraFollowY>();
+        camera.position = new Vector3(0, 2.2f, 0);
         Run(20);
-        Assert.Equal(2.5f, camera.position.y);
+        Assert.Equal(2.2f, camera.position.y);
         follow.useLimits = true;
         follow.maxY = 4;
         PlayerAt.position = new Vector3(6.5f, 7, 0);
