@@ -80,7 +80,7 @@ namespace UnityEngine
         {
             HashSet<(Collider2D, Collider2D)> touchingNow = new();
             var colliders = Colliders();
-            foreach (var body in Engine.objects.ToArray().Select(o => o.GetComponent<Rigidbody2D>()).ToArray())
+            foreach (var body in Engine.objects.Select(o => o.GetComponent<Rigidbody2D>()).ToArray())
             {
                 if (!body || !body.simulated || !body.gameObject.activeInHierarchy) continue;
                 if (body.bodyType == RigidbodyType2D.Dynamic) body.linearVelocity += gravity * Time.fixedDeltaTime;

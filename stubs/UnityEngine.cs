@@ -412,7 +412,7 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
-        private static MonoBehaviour[] Scripts() => objects.ToArray().SelectMany(o => o.components.OfType<MonoBehaviour>()).ToArray();
+        private static MonoBehaviour[] Scripts() => objects.SelectMany(o => o.components.OfType<MonoBehaviour>()).ToArray();
 
         private static void Broadcast(string message)
         {
