@@ -85,7 +85,6 @@ public static class Program
         Place("Door", "Untagged", -3.75f, 1, 0.5f, 2, true).AddComponent<ToLevel2>();
 
         var player = Place("Player", "Player", 0, 1);
-        player.layer = 2;
         var script = player.AddComponent<Player>();
         player.GetComponent<CapsuleCollider2D>().size = new Vector2(1, 2);
         script.groundCheck = Child(player, "GroundCheck", 0, -1);

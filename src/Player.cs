@@ -189,12 +189,11 @@ public class Player : MonoBehaviour
     {
         if (Input.GetKeyDown(KeyCode.E) && heldFruit == null)
         {
-            // Only one collider within 1 unit is returned. If it is not tagged Fruit, pickup fails
-            // even with a fruit also in range.
-            Collider2D fruit = Physics2D.OverlapCircle(
+            // The first collider tagged Fruit within 1 unit; the player's own capsule is in range too.
+            Collider2D fruit = System.Array.Find(Physics2D.OverlapCircleAll(
                 transform.position,
                 1f
-            );
+            ), hit => hit.CompareTag("Fruit"));
 
             if (fruit && fruit.CompareTag("Fruit"))
             {

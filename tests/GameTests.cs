@@ -104,7 +104,7 @@ public class GameTests
     }
 
     [Fact]
-    public void PickUpTakesOnlyAFruitFirstInReach()
+    public void PickUpTakesOnlyAFruitInReach()
     {
         var apple = Find("Apple");
         apple.transform.position = new Vector3(-2, 0.25f, 0);
