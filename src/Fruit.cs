@@ -40,7 +40,7 @@ public class Fruit : MonoBehaviour
 
         // With the collider off, the held fruit raises no collisions and cannot run the landing
         // logic.
-        col.enabled = false; // ⭐ IMPORTANT
+        col.enabled = false;
 
         transform.SetParent(holdPoint);
         transform.localPosition = Vector3.zero;
@@ -53,7 +53,7 @@ public class Fruit : MonoBehaviour
     {
         transform.SetParent(null);
 
-        col.enabled = true; // ⭐ RE-ENABLE
+        col.enabled = true;
         rb.simulated = true;
 
         // The impulse waits one physics step, until the re-enabled body is back in the simulation.

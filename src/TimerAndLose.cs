@@ -30,7 +30,6 @@ public class TimerAndLose : MonoBehaviour
         currentTime -= Time.deltaTime;
         intervalTimer -= Time.deltaTime;
 
-        // ✅ INTERVAL FUNCTION
         if (intervalTimer <= 0)
         {
             OnIntervalTick();
@@ -39,7 +38,6 @@ public class TimerAndLose : MonoBehaviour
             intervalTimer = intervalTime;
         }
 
-        // ✅ END CONDITION
         if (currentTime <= 0)
         {
             // Clamped so the display shows 0, not a negative value.
