@@ -195,7 +195,7 @@ public class Player : MonoBehaviour
                 1f
             ), hit => hit.CompareTag("Fruit"));
 
-            if (fruit && fruit.CompareTag("Fruit"))
+            if (fruit)
             {
                 isHolding = true;
                 source.PlayOneShot(pickUp);
